@@ -67,3 +67,15 @@ public static class AffinityStats
         return 1f;
     }
 }
+
+// Afinidades elementales de jugadores y supertécnicas
+public enum Affinity
+{
+    Agua,
+    Fuego,
+    Hielo,
+    Aire,
+    Planta,
+    Eléctrico,
+    Tierra
+}

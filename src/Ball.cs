@@ -519,3 +519,12 @@ public void NormalShot(Vector3 targetPosition, float shotForce)
 
 
 }
+
+namespace Game.ShotData
+{
+    // Datos del último tiro del balón (nada los lee todavía)
+    [System.Serializable]
+    public class ShotStats
+    {
+    }
+}

@@ -41,3 +41,12 @@ public static class MatchUtils
         return atacante.shot - defensor.defense;
     }
 }
+
+// Acción del duelo: decide qué estadística del jugador se usa
+public enum ActionType
+{
+    Shot,
+    Dribble,
+    Defense,
+    Save
+}

@@ -831,3 +831,33 @@ public class OpponentAI : MonoBehaviour
         Gizmos.DrawWireSphere(transform.position, arrivalThreshold);
     }
 }
+
+// Rol táctico (en este orden: la IA resta sus valores para ver si dos rivales son de líneas vecinas)
+public enum OpponentRole
+{
+    Defender,
+    Midfielder,
+    Forward
+}
+
+// Estados de la IA rival
+public enum OpponentState
+{
+    Patrol,
+    ChaseBall,
+    InterceptPlayer,
+    PossessBall,
+    DribbleAndAttack,
+    Shooting,
+    DribblePast,
+    PassBall,
+    Immobilized
+}
+
+// Estado del juego visto por la IA rival
+public enum GameState
+{
+    Ataque,
+    Defendiendo,
+    Neutral
+}

@@ -46,3 +46,12 @@ public class PlayerData : ScriptableObject
 
     
 }
+
+// Posición del jugador en el equipo
+public enum PlayerRole
+{
+    Portero,
+    Defensa,
+    Mediocentro,
+    Delantero
+}

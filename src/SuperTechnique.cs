@@ -22,3 +22,9 @@ public class SuperTechnique : ScriptableObject
     [Tooltip("Sprite que se usará para mostrar esta supertécnica en el menú de selección.")]
     public Sprite buttonSprite;
 }
+
+// Tipos de supertécnica
+public enum TechniqueType
+{
+    Shot
+}
