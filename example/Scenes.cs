@@ -113,11 +113,12 @@ public static class Scenes
         return go;
     }
 
-    static BoxCollider2D Trigger(string name, Vector2 position, Vector2 size, string tag = null)
+    static BoxCollider2D Trigger(string name, Vector2 position, Vector2 size, string tag = null, float depth = 0f)
     {
         var collider = Create(name, null, tag).AddComponent<BoxCollider2D>();
         collider.transform.position = position;
         collider.size = size;
+        collider.offset = new Vector2(0f, depth);
         collider.isTrigger = true;
         return collider;
     }
@@ -180,11 +181,11 @@ public static class Scenes
         shoot.rb = ball.GetComponent<Rigidbody2D>();
         follow.target = ball.transform;
 
-        var localGoal = Trigger("Porteria Local", new Vector2(0.4f, -36.5f), new Vector2(8.85f, 2f)).gameObject.AddComponent<GoalDetection>();
+        var localGoal = Trigger("Porteria Local", new Vector2(0.4f, -36.5f), new Vector2(8.85f, 2f), null, -1f).gameObject.AddComponent<GoalDetection>();
         localGoal.ballTransform = ball.transform;
         localGoal.playerTransforms = new Transform[0];
         localGoal.isLocalGoal = true;
-        var visitorGoal = Trigger("Porteria Visitante", new Vector2(0.4f, 36.5f), new Vector2(8.85f, 2f));
+        var visitorGoal = Trigger("Porteria Visitante", new Vector2(0.4f, 36.5f), new Vector2(8.85f, 2f), null, 1f);
         visitorGoal.gameObject.AddComponent<GoalTrigger>().isVisitorGoal = false;
         Trigger("Out_Left", new Vector2(-11f, 0f), new Vector2(2f, 80f), "Out_Left");
         Trigger("Out_Right", new Vector2(11f, 0f), new Vector2(2f, 80f), "Out_Right");

@@ -53,7 +53,7 @@ public class PlayerController : MonoBehaviour
     {
         moveInput = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
 
-        if (hasBall && !isFrozen && !isImmobilized && Input.GetKeyDown(passKey))
+        if (IsControllingBall() && !isFrozen && !isImmobilized && Input.GetKeyDown(passKey))
         {
             PassToNearestTeammate();
         }
@@ -73,7 +73,7 @@ public class PlayerController : MonoBehaviour
     private void LateUpdate()
     {
         // El balón va pegado al jugador mientras lo controla
-        if (hasBall)
+        if (IsControllingBall())
         {
             Ball.Instance.transform.position = transform.position + ballControlOffset;
         }
@@ -116,9 +116,10 @@ public class PlayerController : MonoBehaviour
         hasBall = control;
     }
 
+    // Lo tiene mientras nadie se lo haya quitado
     public bool IsControllingBall()
     {
-        return hasBall;
+        return hasBall && Ball.Instance.lastPlayer == transform;
     }
 
     // GameManager lo llama al dar o quitar el control humano a este jugador
