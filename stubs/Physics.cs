@@ -19,15 +19,15 @@ namespace UnityEngine
         public float angularVelocity { get; set; }
         public bool isKinematic { get; set; }
         public float gravityScale { get; set; } = 1f;
-        public float mass { get; set; } = 1f;
         public float drag { get; set; }
         public RigidbodyConstraints2D constraints { get; set; }
         public CollisionDetectionMode2D collisionDetectionMode { get; set; }
 
         public void MovePosition(Vector2 position) => moveTarget = position;
 
+        // Masa 1: un impulso cambia la velocidad de golpe; una fuerza, durante un paso
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
-            => velocity += force / mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
+            => velocity += force * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
 
         internal void Step(float dt)
         {
