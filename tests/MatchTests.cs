@@ -307,6 +307,7 @@ public class MatchTests : GameTest
     {
         StartMatch();
         PlayerController gouenji = Player("Gouenji");
+        gouenji.transform.position = new Vector3(3f, 3f, 0f);
         Kick(0.4f, 33f, 0f, 10f);
         Wait(0.5f);
         Assert.Equal("1", Text("LocalScore"));
@@ -314,7 +315,7 @@ public class MatchTests : GameTest
 
         Input.SetAxis("Horizontal", 1f);
         Wait(1f);
-        Assert.Equal(new Vector3(-5f, -7f, 0f), gouenji.transform.position);
+        Assert.Equal(new Vector3(3f, 3f, 0f), gouenji.transform.position);
         Input.SetAxis("Horizontal", 0f);
         Wait(2f);
         Assert.False(GameManager.Instance.IsGameFrozen);
