@@ -34,7 +34,7 @@ public static class Program
             {
                 Execute(words);
             }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+            catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException || e is IndexOutOfRangeException)
             {
                 Console.WriteLine("? " + line.Trim() + "  (wait S | press K | hold K | release K | axis NAME V | click NAME | slide NAME V | select NAME I | show)");
             }

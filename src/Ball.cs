@@ -121,12 +121,14 @@ public class Ball : MonoBehaviour
             rb.velocity = new Vector2(rb.velocity.x, Mathf.Abs(rb.velocity.y));
         }
 
-        if (isSuperShot)
+        // Solo los límites del campo (Out_*) hacen rebotar y frenar el balón
+        bool isBoundary = collision.tag.StartsWith("Out_");
+        if (isBoundary && isSuperShot)
         {
             rb.velocity = new Vector2(rb.velocity.x * 0.05f, rb.velocity.y * 0.05f);
             StartCoroutine(FrenarTrasRebote());
         }
-        else
+        else if (isBoundary)
         {
             rb.velocity = new Vector2(rb.velocity.x * 0.2f, rb.velocity.y * 0.2f);
             StartCoroutine(FrenarTrasRebote());
@@ -238,6 +240,8 @@ public void NormalShot(Vector3 targetPosition, float shotForce)
              transform.position.y >= minY && transform.position.y <= maxY))
     {
         yield return new WaitForFixedUpdate();
+        // El tiro acabó antes de llegar al área: alguien tiene el balón o se ha parado
+        if (IsControlled() || IsStopped()) yield break;
     }
 
     Debug.Log("[ConfineBallInArea] Balón ha entrado en el área confinada.");
@@ -323,6 +327,8 @@ public void NormalShot(Vector3 targetPosition, float shotForce)
              transform.position.y >= minY && transform.position.y <= maxY))
     {
         yield return new WaitForFixedUpdate();
+        // El tiro acabó antes de llegar al área: alguien tiene el balón o se ha parado
+        if (IsControlled() || IsStopped()) yield break;
     }
     Debug.Log("[ConfineBallInAreaNegative] Balón ha entrado en el área confinada.");
 
@@ -390,6 +396,7 @@ public void NormalShot(Vector3 targetPosition, float shotForce)
         if (!IsControlled()) return;
         rb.velocity = (targetPosition - transform.position).normalized * shotForce;
         Debug.Log("[Ball] ConfinedShot disparado, velocidad inicial: " + rb.velocity);
+        ReleaseBall();
         StartCoroutine(ConfineBallInArea());
     }
 

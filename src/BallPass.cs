@@ -44,6 +44,7 @@ public class BallPass : MonoBehaviour
             playerTransform != null &&
             Vector2.Distance(transform.position, playerTransform.position) < 1.5f)
         {
+            StopAllCoroutines();
             StartCoroutine(MoveBallToPlayer());
         }
 

@@ -37,7 +37,7 @@ public class GameController : MonoBehaviour
             {
                 if (player != currentControlledPlayer)
                 {
-                    float distance = Vector3.Distance(currentControlledPlayer.transform.position, player.transform.position);
+                    float distance = currentControlledPlayer == null ? 0f : Vector3.Distance(currentControlledPlayer.transform.position, player.transform.position);
                     if (distance < closestDistance)
                     {
                         closestDistance = distance;

@@ -155,6 +155,7 @@ public class GameManager : MonoBehaviour
         if (ball != null)
         {
             ball.transform.position = Vector3.zero;
+            ball.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
         }
 
         Debug.Log("Todos los jugadores y el balón han sido reiniciados a sus posiciones iniciales.");

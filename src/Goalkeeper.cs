@@ -171,6 +171,7 @@ public class Goalkeeper : MonoBehaviour
         if (isSuper && Random.value > superBlockChance)
         {
             Debug.Log("Portero no alcanza el super tiro.");
+            StartCoroutine(KickCooldown());
             return;
         }
 

@@ -30,6 +30,7 @@ public class OpponentAI : MonoBehaviour
     private Vector3 startPosition;
     private float immobilizedTime;
     private bool isImmobilized;
+    private int immobilizations;
     public Vector2 patrolAreaMin;
     public Vector2 patrolAreaMax;
     private float lastActionTime = -1f;
@@ -254,7 +255,7 @@ public class OpponentAI : MonoBehaviour
             case OpponentRole.Midfielder:
                 if (gameState == GameState.Ataque)
                 {
-                    baseY = Mathf.Lerp(midZoneMax, midZoneMin, 10.45f);
+                    baseY = Mathf.Lerp(midZoneMax, midZoneMin, 0.45f);
                 }
                 else if (gameState == GameState.Defendiendo)
                 {
@@ -598,8 +599,10 @@ public class OpponentAI : MonoBehaviour
     {
         if (ball.IsControlled() && ball.lastPlayer == transform)
         {
-            currentState = Vector2.Distance(transform.position, goal.position) < shootingAreaRadius ?
-                OpponentState.Shooting : OpponentState.DribbleAndAttack;
+            // El tiro, la posesión y el regate a un rival los decide su propia acción
+            if (currentState != OpponentState.Shooting && currentState != OpponentState.PossessBall && currentState != OpponentState.DribblePast)
+                currentState = Vector2.Distance(transform.position, goal.position) < shootingAreaRadius ?
+                    OpponentState.Shooting : OpponentState.DribbleAndAttack;
         }
         else if (ball.IsControlled() && ball.lastPlayer.CompareTag("Player"))
         {
@@ -760,12 +763,15 @@ public class OpponentAI : MonoBehaviour
     private IEnumerator ImmobilizeCoroutine(float duration)
     {
         isImmobilized = true;
+        immobilizations++;
         rb.velocity = Vector2.zero;
 
         currentState = OpponentState.Immobilized;
 
         yield return new WaitForSeconds(duration);
 
+        // Sigue inmovilizado mientras quede otra inmovilización en curso
+        if (--immobilizations > 0) yield break;
         isImmobilized = false;
         currentState = OpponentState.Patrol;
     }
@@ -782,6 +788,9 @@ public class OpponentAI : MonoBehaviour
 
     public static void ReactivateAllOpponents()
     {
+        // Tras un gol siguen parados hasta que GameManager reanude el juego
+        if (GameManager.Instance != null && GameManager.Instance.IsGameFrozen) return;
+
         OpponentAI[] opponents = FindObjectsOfType<OpponentAI>();
         foreach (var opponent in opponents)
         {

@@ -20,8 +20,8 @@ public class PlayerAI : MonoBehaviour
 
     void FixedUpdate()
     {
-        // Quieto mientras el juego está congelado tras un gol
-        if (formation == null || GameManager.Instance.IsGameFrozen)
+        // Quieto mientras el juego está congelado tras un gol o él está congelado o inmovilizado
+        if (formation == null || GameManager.Instance.IsGameFrozen || pc.IsFrozenOrImmobilized)
             return;
 
         // Se defiende salvo que el balón lo lleve un jugador local

@@ -37,6 +37,12 @@ public class PlayerController : MonoBehaviour
         get { return moveInput; }
     }
 
+    // Mientras tanto tampoco lo mueve su IA
+    public bool IsFrozenOrImmobilized
+    {
+        get { return isFrozen || isImmobilized; }
+    }
+
     private void Awake()
     {
         rb = GetComponent<Rigidbody2D>();
@@ -53,7 +59,7 @@ public class PlayerController : MonoBehaviour
     {
         moveInput = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
 
-        if (IsControllingBall() && !isFrozen && !isImmobilized && Input.GetKeyDown(passKey))
+        if (isControlled && IsControllingBall() && !isFrozen && !isImmobilized && Input.GetKeyDown(passKey))
         {
             PassToNearestTeammate();
         }
@@ -85,7 +91,7 @@ public class PlayerController : MonoBehaviour
         float minDistance = float.MaxValue;
         foreach (PlayerController teammate in allPlayers)
         {
-            if (teammate == this)
+            if (teammate == this || !teammate.CompareTag(tag))
                 continue;
 
             float distance = Vector2.Distance(transform.position, teammate.transform.position);
@@ -153,6 +159,8 @@ public class PlayerController : MonoBehaviour
 
     public void Immobilize(float duration)
     {
+        // La nueva inmovilización sustituye a la que quedara en curso
+        StopAllCoroutines();
         StartCoroutine(ImmobilizeCoroutine(duration));
     }
 

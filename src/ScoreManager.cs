@@ -60,11 +60,14 @@ public class ScoreManager : MonoBehaviour
 
     void Update()
     {
+        // En pausa el reloj no corre
+        if (IsGameOver) return;
+
         // Usa tiempo escalado o sin escalar según tu preferencia
         float deltaTime = useUnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
 
         // Iteración del partido
-        remainingTime -= deltaTime;
+        remainingTime = Mathf.Max(remainingTime - deltaTime, 0f);
         if (remainingTime <= 0)
         {
             EndMatch();

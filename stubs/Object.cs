@@ -150,6 +150,8 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
+
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
     }
 

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -71,6 +72,7 @@ public class MatchTests : GameTest
     {
         StartMatch();
         PlayerController gouenji = GiveBall("Gouenji", 0.4f, 29f);
+        Rival("Endou").transform.position = new Vector3(0.4f, 31f, 0f);
         Slider bar = Find<Slider>("ChargeBar");
 
         Input.Hold(KeyCode.F);
@@ -111,7 +113,10 @@ public class MatchTests : GameTest
         Assert.True(Find<VideoPlayer>("VideoPanel").isPlaying);
         Wait(1.9f);
         Assert.Equal("0", Text("LocalScore"));
+        Wait(0.15f);
+        Assert.False(Ball.Instance.IsControlled());
         Wait(1f);
+        Assert.Single(Regex.Matches(log.ToString(), "ConfinedShot disparado"));
         Assert.Equal(1f, Time.timeScale);
         Assert.Null(GameObject.Find("VideoPanel"));
         Assert.Equal("1", Text("LocalScore"));
@@ -142,6 +147,10 @@ public class MatchTests : GameTest
     public void RPassesToTheNearestTeammateWhoTakesControl()
     {
         StartMatch();
+        // Rivales con su propio PlayerController, más cerca que cualquier compañero
+        PlayerController someoka = WithController("Someoka");
+        WithController("Handa");
+        someoka.transform.position = new Vector3(4f, -6.4f, 0f);
         PlayerController gouenji = GiveBall("Gouenji", 4f, -7f);
 
         Press(KeyCode.R);
@@ -151,6 +160,20 @@ public class MatchTests : GameTest
         Assert.Equal("Hiroto", Ball.Instance.lastPlayer.name);
         Assert.Equal("Hiroto", GameManager.Instance.CurrentControlledPlayer.name);
         Assert.True(Player("Hiroto").IsControllingBall());
+
+        // La tecla de pase no hace pasar a un rival que lleve el balón
+        someoka.ControlBall(true);
+        Ball.Instance.ControlBall(someoka.transform);
+        Press(KeyCode.R);
+        Wait(0.6f);
+        Assert.Equal(someoka.transform, Ball.Instance.lastPlayer);
+    }
+
+    static PlayerController WithController(string rival)
+    {
+        PlayerController pc = Rival(rival).gameObject.AddComponent<PlayerController>();
+        pc.playerData = Rival(rival).playerData;
+        return pc;
     }
 
     [Fact]
@@ -259,10 +282,7 @@ public class MatchTests : GameTest
     public void ARivalShootsIntoTheLocalGoalForTheVisitors()
     {
         StartMatch(rivalsAway: false);
-        GameObject.Find("Portero Local").transform.position = new Vector3(-30f, -34f, 0f);
-        OpponentAI someoka = Rival("Someoka");
-        someoka.transform.position = new Vector3(3f, -33.5f, 0f);
-        Ball.Instance.ControlBall(someoka.transform);
+        SomeokaWithTheBall(3f, -33.5f);
 
         Wait(1.5f);
         Assert.Contains("[Ball] NormalShot ejecutado", log.ToString());
@@ -270,14 +290,46 @@ public class MatchTests : GameTest
         Assert.Equal("0", Text("LocalScore"));
     }
 
+    // Someoka con el balón en (x, y) y el portero lejos de su portería
+    static void SomeokaWithTheBall(float x, float y)
+    {
+        GameObject.Find("Portero Local").transform.position = new Vector3(-30f, -34f, 0f);
+        Rival("Someoka").transform.position = new Vector3(x, y, 0f);
+        Ball.Instance.ControlBall(Rival("Someoka").transform);
+    }
+
+    [Fact]
+    public void ARivalShootsFromTheEdgeOfTheArea()
+    {
+        StartMatch();
+        SomeokaWithTheBall(2.4f, -35f);
+        Wait(0.2f);
+        Assert.Contains("[Ball] NormalShot ejecutado", log.ToString());
+    }
+
+    [Fact]
+    public void AShotThatEndsShortLeavesTheBallWithWhoeverCarriesItIntoTheArea()
+    {
+        StartMatch();
+        SomeokaWithTheBall(0.4f, -10f);
+        Ball.Instance.NormalShot(new Vector3(0.4f, -36.5f, 0f), 5f);
+        Wait(0.6f);
+
+        SomeokaWithTheBall(0.4f, -33f);
+        Wait(0.5f);
+        Assert.Single(Regex.Matches(log.ToString(), "ReleaseBall"));
+    }
+
     [Fact]
     public void UncontrolledPlayersMoveUpWithTheBallFallBackAndStandStillAfterAGoal()
     {
         StartMatch();
         GiveBall("Gouenji", 0f, 0f);
+        Player("Hiroto").Immobilize(5f);
         Wait(4f);
         float attacking = Player("Kidou").transform.position.y;
         Assert.True(attacking > -2f);
+        Assert.Equal(new Vector3(5f, -7f, 0f), Player("Hiroto").transform.position);
 
         Ball.Instance.ControlBall(Rival("Someoka").transform);
         Wait(3f);
@@ -300,6 +352,13 @@ public class MatchTests : GameTest
         Wait(0.5f);
         Assert.Contains("Portero despeja", log.ToString());
         Assert.True(BallBody.velocity.y > 0f);
+
+        // Ante un súper tiro que no alcanza, no vuelve a intentarlo en cada frame
+        Wait(1f);
+        GameObject.Find("Portero Local").GetComponent<Goalkeeper>().superBlockChance = 0f;
+        Kick(0.4f, -29f, 0f, -20f);
+        Wait(0.3f);
+        Assert.Single(Regex.Matches(log.ToString(), "Portero no alcanza"));
     }
 
     [Fact]
@@ -340,6 +399,10 @@ public class MatchTests : GameTest
         Object.FindObjectOfType<ScoreManager>().matchDuration = 2f;
         Wait(0.5f);
         Assert.Equal("00:01", Text("Timer"));
+        ScoreManager.Instance.PauseMatch();
+        Wait(2f);
+        Assert.Equal("00:01", Text("Timer"));
+        ScoreManager.Instance.ResumeMatch();
 
         Wait(1.6f);
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
