@@ -59,7 +59,7 @@ public class PlayerController : MonoBehaviour
     {
         moveInput = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
 
-        if (isControlled && IsControllingBall() && !isFrozen && !isImmobilized && Input.GetKeyDown(passKey))
+        if (isControlled && IsControllingBall() && !IsFrozenOrImmobilized && Input.GetKeyDown(passKey))
         {
             PassToNearestTeammate();
         }
@@ -67,7 +67,7 @@ public class PlayerController : MonoBehaviour
 
     private void FixedUpdate()
     {
-        if (!isControlled || isFrozen || isImmobilized)
+        if (!isControlled || IsFrozenOrImmobilized)
         {
             rb.velocity = Vector2.zero;
             return;
