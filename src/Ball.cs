@@ -381,7 +381,7 @@ public void NormalShot(Vector3 targetPosition, float shotForce)
 
             Instance.ReleaseBall();
             Instance.isInShot = false;
-            Instance.GetType().GetField("controlDisableUntil", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.SetValue(Instance, 0f);
+            Instance.controlDisableUntil = 0f;
 
             yield break;
         }
