@@ -305,7 +305,6 @@ public class OpponentAI : MonoBehaviour
         // --- Posiciones escalonadas existentes ---
         List<OpponentAI> allSameRole = allOpponents
             .Where(p => p.role == this.role)
-            .ToList()
             .OrderBy(p => p.initialX_R)
             .ToList();
 
@@ -555,15 +554,15 @@ public class OpponentAI : MonoBehaviour
     {
         if (ball == null) return;
 
-        GameObject arcoLocal = GameObject.FindGameObjectWithTag("Goalkeeper");
+        GameObject localGoalkeeper = GameObject.FindGameObjectWithTag("Goalkeeper");
 
-        if (arcoLocal == null)
+        if (localGoalkeeper == null)
         {
             Debug.LogWarning("No se encontró el portero con tag 'Goalkeeper'");
             return;
         }
 
-        Vector2 goalkeeperPos = arcoLocal.transform.position;
+        Vector2 goalkeeperPos = localGoalkeeper.transform.position;
         Vector2 goalPos = goal.position;
 
         Vector2 shootTarget;
@@ -589,7 +588,6 @@ public class OpponentAI : MonoBehaviour
             shootTarget = new Vector2(goalMinX, goalPos.y);
         }
 
-        Vector2 shotDir = (shootTarget - (Vector2)ball.transform.position).normalized;
         ball.NormalShot(shootTarget, shootForce);
 
         currentState = OpponentState.Patrol;
@@ -817,7 +815,7 @@ public class OpponentAI : MonoBehaviour
         else if (supportIndex == 1)
             offset = (dirToGoal * forwardOffset) - (diagonal * diagDistance);
 
-        return (Vector3)(ballPos + offset);
+        return ballPos + offset;
     }
 
     private Vector3 GetStaggeredPosition(Vector2 referencePoint, int index, int total)
@@ -831,7 +829,7 @@ public class OpponentAI : MonoBehaviour
         Vector2 toGoal = ((Vector2)Ball.Instance.transform.position - referencePoint).normalized;
         Vector2 perpendicular = Vector2.Perpendicular(toGoal).normalized;
 
-        return (Vector3)(referencePoint + (toGoal * offsetIndex * sideSpacing) + (perpendicular * offsetIndex * backwardOffset));
+        return referencePoint + (toGoal * offsetIndex * sideSpacing) + (perpendicular * offsetIndex * backwardOffset);
     }
 
     void OnDrawGizmos()
