@@ -149,10 +149,8 @@ else
 Ball.Instance.isInShot = true;
 if (currentPlayerController != null) currentPlayerController.ControlBall(false);
 
-float forceModifier = 1f; // Sin modificación extra
-float effectiveConfinedForce = effectivePower * forceModifier; 
-DebugStep($"Llamando a ConfinedShot con fuerza efectiva: {effectiveConfinedForce}");
-Ball.Instance.ConfinedShot(targetPosition, effectiveConfinedForce);
+DebugStep($"Llamando a ConfinedShot con fuerza efectiva: {effectivePower}");
+Ball.Instance.ConfinedShot(targetPosition, effectivePower);
 DebugStep("Tiro de supertécnica disparado automáticamente con confinamiento en el área.");
 
 OpponentAI.ReactivateAllOpponents();
@@ -165,7 +163,7 @@ GameManager.Instance.ResumePlayers();
 // Notificar completado
 onComplete?.Invoke();
 
-    Ball.Instance.ConfinedShot(targetPosition, effectiveConfinedForce);
+    Ball.Instance.ConfinedShot(targetPosition, effectivePower);
     DebugStep("Tiro de supertécnica disparado automáticamente con confinamiento en el área.");
 
     // En lugar de salir de la coroutine, inicia una nueva para esperar el movimiento del balón y reactivar la IA:
