@@ -67,15 +67,15 @@ public class RivalMatchManager : MonoBehaviour
         }
 
         // Tomar los 11 primeros jugadores del equipo rival
-        List<PlayerData> posicionesJugador = rivalTeam.players.Take(11).ToList();
+        List<PlayerData> jugadores = rivalTeam.players.Take(11).ToList();
 
         // Extraer el portero
-        PlayerData portero = posicionesJugador.FirstOrDefault(p => p.playerRole == PlayerRole.Portero);
+        PlayerData portero = jugadores.FirstOrDefault(p => p.playerRole == PlayerRole.Portero);
         if (portero != null)
         {
             Vector3 positionPortero = ComputePositions(1, porteroMinX, porteroMaxX, porteroY)[0];
             InstantiatePortero(portero, positionPortero);
-            posicionesJugador.Remove(portero);
+            jugadores.Remove(portero);
         }
         else
         {
@@ -83,9 +83,9 @@ public class RivalMatchManager : MonoBehaviour
         }
 
         // Extraer jugadores de campo
-        List<PlayerData> defensas = posicionesJugador.Where(p => p.playerRole == PlayerRole.Defensa).ToList();
-        List<PlayerData> mediocampistas = posicionesJugador.Where(p => p.playerRole == PlayerRole.Mediocentro).ToList();
-        List<PlayerData> delanteros = posicionesJugador.Where(p => p.playerRole == PlayerRole.Delantero).ToList();
+        List<PlayerData> defensas = jugadores.Where(p => p.playerRole == PlayerRole.Defensa).ToList();
+        List<PlayerData> mediocampistas = jugadores.Where(p => p.playerRole == PlayerRole.Mediocentro).ToList();
+        List<PlayerData> delanteros = jugadores.Where(p => p.playerRole == PlayerRole.Delantero).ToList();
 
         // Instanciar jugadores de campo
         InstanciarPorRol(defensas, defenseMinX, defenseMaxX, defenseY);
