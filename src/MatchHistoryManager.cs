@@ -83,7 +83,7 @@ public class MatchHistoryManager : MonoBehaviour
     }
 
     // 🔹 Método para borrar el historial guardado
-    private void ClearTestMatches()
+    private void ClearMatchHistory()
     {
         // Eliminar la clave en PlayerPrefs donde guardaste los partidos
         PlayerPrefs.DeleteKey(PlayerPrefsKey); // Esto borra todo el historial de partidos
