@@ -23,7 +23,7 @@ public class PlayerMovement : MonoBehaviour
     {
         GetInputs();
         ClampPosition(); //limita final
-        Flipssprite();
+        FlipSprite();
         ChangeAnimation();
     }
 
@@ -40,7 +40,7 @@ public class PlayerMovement : MonoBehaviour
         transform.position = new Vector3(clampedX, clampedY, transform.position.z);
     }
 
-    private void Flipssprite()
+    private void FlipSprite()
     {
         if (haxis > 0)
             playersprite.flipX = false; // Derecha
